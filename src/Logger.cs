@@ -88,6 +88,7 @@ namespace ET9300Utilities
                 {
                     if (_LogStream != null)
                         _LogStream.Close();
+                    _LogStream = null;
 
                     _LogFile = value;
 

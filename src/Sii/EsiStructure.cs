@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace ET9300Utilities.Sii
@@ -617,6 +618,237 @@ namespace ET9300Utilities.Sii
             if (!string.IsNullOrEmpty(_NameString))
             {
                 _NameIdx = strcat.AddString(_NameString);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Base of the categories whose body is read once from the device description: the body
+    /// bytes, and where in them a string index stands with the string it refers to.
+    /// </summary>
+    internal class DataCategory : Category
+    {
+        private List<byte> _Data;
+        private List<KeyValuePair<int, string>> _Names;
+
+        internal List<byte> Data
+        {
+            get
+            {
+                return _Data;
+            }
+        }
+
+        internal DataCategory(CategoryType type) : base(type)
+        {
+            _Data = new List<byte>();
+            _Names = new List<KeyValuePair<int, string>>();
+        }
+
+        /// <summary>
+        /// The text of the element or attribute (e.g. "@Sm") below the node; null when absent.
+        /// </summary>
+        internal static string GetText(System.Xml.XmlNode node, string xpath)
+        {
+            System.Xml.XmlNode n = node.SelectSingleNode(xpath);
+            return n != null ? n.InnerText : null;
+        }
+
+        /// <summary>
+        /// Adds an ESI number ("#x.." hex or decimal, negative where the field is signed) as size
+        /// little endian bytes; an absent value is 0.
+        /// </summary>
+        internal void AddNumber(string value, int size)
+        {
+            byte[] bytes = new byte[8];
+            if (value != null)
+            {
+                bytes = value.StartsWith("#x") ? EsiSiiHandler.ConvertHexDecValueToByteArray(value, true, typeof(uint)) : BitConverter.GetBytes(Convert.ToInt64(value));
+            }
+            _Data.AddRange(bytes.Take(size));
+        }
+
+        /// <summary>
+        /// Adds the index byte of a name; it stays 0 until AddStringReferences.
+        /// </summary>
+        internal void AddName(string name)
+        {
+            _Names.Add(new KeyValuePair<int, string>(_Data.Count, name));
+            _Data.Add(0);
+        }
+
+        /// <summary>
+        /// A device without any of the category's elements gets no category at all, not even the
+        /// header.
+        /// </summary>
+        internal override byte[] GetSiiData()
+        {
+            if (_Data.Count == 0)
+            {
+                return new byte[0];
+            }
+            Length = Convert.ToUInt16(_Data.Count);
+            return base.GetSiiData().Concat(_Data).ToArray();
+        }
+
+        /// <summary>
+        /// One length byte plus the characters for each non empty name, as GeneralCategory counts.
+        /// </summary>
+        internal override UInt16 GetRequiredStringCatBytes()
+        {
+            UInt16 ret = 0;
+            foreach (KeyValuePair<int, string> name in _Names)
+            {
+                if (!string.IsNullOrEmpty(name.Value))
+                {
+                    ret += Convert.ToUInt16(name.Value.Length + 1);
+                }
+            }
+            return ret;
+        }
+
+        internal override void AddStringReferences(ref StringCategory strcat)
+        {
+            foreach (KeyValuePair<int, string> name in _Names)
+            {
+                _Data[name.Key] = strcat.AddString(name.Value);
+            }
+        }
+    }
+
+    /// <summary>
+    /// FMMU category (ETG.1000.6 5.9): one usage byte per Fmmu element, padded to whole words.
+    /// </summary>
+    internal class FMMUCategory : DataCategory
+    {
+        internal FMMUCategory(DeviceDescription description) : base(CategoryType.FMMU)
+        {
+            foreach (System.Xml.XmlNode fmmu in description.DeviceNode.SelectNodes("Fmmu"))
+            {
+                // Outputs 1, Inputs 2, MBoxState 3, anything else 0.
+                Data.Add(Convert.ToByte(Array.IndexOf(new string[] { "Outputs", "Inputs", "MBoxState" }, fmmu.InnerText) + 1));
+            }
+            if (Data.Count % 2 > 0)
+            {
+                Data.Add(0xFF);
+            }
+        }
+    }
+
+    /// <summary>
+    /// SyncManager category (ETG.1000.6 5.12): 8 bytes per Sm element.
+    /// </summary>
+    internal class SyncManagerCategory : DataCategory
+    {
+        internal SyncManagerCategory(DeviceDescription description) : base(CategoryType.SyncManager)
+        {
+            foreach (System.Xml.XmlNode sm in description.DeviceNode.SelectNodes("Sm"))
+            {
+                AddNumber(GetText(sm, "@StartAddress"), 2);
+                AddNumber(GetText(sm, "@DefaultSize"), 2);
+                AddNumber(GetText(sm, "@ControlByte"), 1);
+                Data.Add(0); // status
+                byte enable = 0;
+                if (EsiSiiHandler.GetBoolean(GetText(sm, "@Enable")))
+                {
+                    enable |= 0x01;
+                }
+                if (EsiSiiHandler.GetBoolean(GetText(sm, "@Virtual")))
+                {
+                    enable |= 0x04;
+                }
+                if (EsiSiiHandler.GetBoolean(GetText(sm, "@OpOnly")))
+                {
+                    enable |= 0x08;
+                }
+                Data.Add(enable);
+                // MBoxOut 1, MBoxIn 2, Outputs 3, Inputs 4, anything else 0.
+                Data.Add(Convert.ToByte(Array.IndexOf(new string[] { "MBoxOut", "MBoxIn", "Outputs", "Inputs" }, sm.InnerText) + 1));
+            }
+        }
+    }
+
+    /// <summary>
+    /// TxPDO or RxPDO category (ETG.1000.6 5.14/5.15): all TxPdo (RxPdo) elements, 8 bytes per
+    /// PDO followed by 8 bytes per entry.
+    /// </summary>
+    internal class PDOCategory : DataCategory
+    {
+        /// <summary>
+        /// CoE base data type codes of the ESI DataType texts; any other type is 0.
+        /// </summary>
+        private static readonly Dictionary<string, byte> DataTypes = new Dictionary<string, byte>
+        {
+            { "BOOL", 0x01 }, { "BIT", 0x01 }, { "SINT", 0x02 }, { "INT", 0x03 }, { "DINT", 0x04 },
+            { "USINT", 0x05 }, { "UINT", 0x06 }, { "UDINT", 0x07 }, { "REAL", 0x08 }, { "LREAL", 0x11 },
+            { "LINT", 0x15 }, { "ULINT", 0x1B }, { "BIT1", 0x30 }, { "BIT2", 0x31 }, { "BIT3", 0x32 },
+            { "BIT4", 0x33 }, { "BIT5", 0x34 }, { "BIT6", 0x35 }, { "BIT7", 0x36 }, { "BIT8", 0x37 }
+        };
+
+        internal PDOCategory(CategoryType type, DeviceDescription description) : base(type)
+        {
+            string element = (type == CategoryType.TxPDO) ? "TxPdo" : "RxPdo";
+            foreach (System.Xml.XmlNode pdo in description.DeviceNode.SelectNodes(element))
+            {
+                System.Xml.XmlNodeList entries = pdo.SelectNodes("Entry");
+                string sm = GetText(pdo, "@Sm");
+                AddNumber(GetText(pdo, "Index"), 2);
+                Data.Add(Convert.ToByte(entries.Count));
+                AddNumber(sm ?? "255", 1);
+                Data.Add(0); // synchronization
+                AddName(GetText(pdo, "Name"));
+                UInt16 flags = 0;
+                if (EsiSiiHandler.GetBoolean(GetText(pdo, "@Mandatory")))
+                {
+                    flags |= 0x0001;
+                }
+                if (sm != null)
+                {
+                    flags |= 0x0002;
+                }
+                if (EsiSiiHandler.GetBoolean(GetText(pdo, "@Fixed")))
+                {
+                    flags |= 0x0010;
+                }
+                if (EsiSiiHandler.GetBoolean(GetText(pdo, "@Virtual")))
+                {
+                    flags |= 0x0020;
+                }
+                Data.AddRange(BitConverter.GetBytes(flags));
+
+                foreach (System.Xml.XmlNode entry in entries)
+                {
+                    byte datatype = 0;
+                    AddNumber(GetText(entry, "Index"), 2);
+                    AddNumber(GetText(entry, "SubIndex"), 1);
+                    AddName(GetText(entry, "Name"));
+                    DataTypes.TryGetValue(GetText(entry, "DataType") ?? string.Empty, out datatype);
+                    Data.Add(datatype);
+                    AddNumber(GetText(entry, "BitLen"), 1);
+                    Data.AddRange(new byte[2]); // flags
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// DC category (ETG.1000.6 5.16): 24 bytes per Dc/OpMode element.
+    /// </summary>
+    internal class DCCategory : DataCategory
+    {
+        internal DCCategory(DeviceDescription description) : base(CategoryType.DC)
+        {
+            foreach (System.Xml.XmlNode opmode in description.DeviceNode.SelectNodes("Dc/OpMode"))
+            {
+                AddNumber(GetText(opmode, "CycleTimeSync0"), 4);
+                AddNumber(GetText(opmode, "ShiftTimeSync0"), 4);
+                AddNumber(GetText(opmode, "ShiftTimeSync1"), 4);
+                AddNumber(GetText(opmode, "CycleTimeSync1/@Factor"), 2);
+                AddNumber(GetText(opmode, "AssignActivate"), 2);
+                AddNumber(GetText(opmode, "CycleTimeSync0/@Factor"), 2);
+                AddName(GetText(opmode, "Name"));
+                AddName(GetText(opmode, "Desc"));
+                Data.AddRange(new byte[4]); // reserved
             }
         }
     }
