@@ -25,7 +25,6 @@ namespace ET9300Utilities.Tests
             log.NewMessage -= messages.Add;
             log.StatusUpdated -= statuses.Add;
             log.CloseLogFile();
-            log.File = string.Empty;
             log.ModuleFilter = SscModule.Notdefined;
             log.IgnoreLogFilterInCaseOfErros = true;
             log.LogFullStackInfo = false;
