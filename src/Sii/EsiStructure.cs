@@ -655,6 +655,14 @@ namespace ET9300Utilities.Sii
         }
 
         /// <summary>
+        /// The bit when the attribute of the node reads as true (see EsiSiiHandler.GetBoolean), else 0.
+        /// </summary>
+        internal static int GetFlag(System.Xml.XmlNode node, string attribute, int bit)
+        {
+            return EsiSiiHandler.GetBoolean(GetText(node, "@" + attribute)) ? bit : 0;
+        }
+
+        /// <summary>
         /// Adds an ESI number ("#x.." hex or decimal, negative where the field is signed) as size
         /// little endian bytes; an absent value is 0.
         /// </summary>
@@ -748,20 +756,7 @@ namespace ET9300Utilities.Sii
                 AddNumber(GetText(sm, "@DefaultSize"), 2);
                 AddNumber(GetText(sm, "@ControlByte"), 1);
                 Data.Add(0); // status
-                byte enable = 0;
-                if (EsiSiiHandler.GetBoolean(GetText(sm, "@Enable")))
-                {
-                    enable |= 0x01;
-                }
-                if (EsiSiiHandler.GetBoolean(GetText(sm, "@Virtual")))
-                {
-                    enable |= 0x04;
-                }
-                if (EsiSiiHandler.GetBoolean(GetText(sm, "@OpOnly")))
-                {
-                    enable |= 0x08;
-                }
-                Data.Add(enable);
+                Data.Add(Convert.ToByte(GetFlag(sm, "Enable", 0x01) | GetFlag(sm, "Virtual", 0x04) | GetFlag(sm, "OpOnly", 0x08)));
                 // MBoxOut 1, MBoxIn 2, Outputs 3, Inputs 4, anything else 0.
                 Data.Add(Convert.ToByte(Array.IndexOf(new string[] { "MBoxOut", "MBoxIn", "Outputs", "Inputs" }, sm.InnerText) + 1));
             }
@@ -797,24 +792,9 @@ namespace ET9300Utilities.Sii
                 AddNumber(sm ?? "255", 1);
                 Data.Add(0); // synchronization
                 AddName(GetText(pdo, "Name"));
-                UInt16 flags = 0;
-                if (EsiSiiHandler.GetBoolean(GetText(pdo, "@Mandatory")))
-                {
-                    flags |= 0x0001;
-                }
-                if (sm != null)
-                {
-                    flags |= 0x0002;
-                }
-                if (EsiSiiHandler.GetBoolean(GetText(pdo, "@Fixed")))
-                {
-                    flags |= 0x0010;
-                }
-                if (EsiSiiHandler.GetBoolean(GetText(pdo, "@Virtual")))
-                {
-                    flags |= 0x0020;
-                }
-                Data.AddRange(BitConverter.GetBytes(flags));
+                // Mandatory 0x0001, assigned to a sync manager 0x0002, Fixed 0x0010, Virtual 0x0020.
+                int flags = GetFlag(pdo, "Mandatory", 0x0001) | (sm != null ? 0x0002 : 0) | GetFlag(pdo, "Fixed", 0x0010) | GetFlag(pdo, "Virtual", 0x0020);
+                Data.AddRange(BitConverter.GetBytes(Convert.ToUInt16(flags)));
 
                 foreach (System.Xml.XmlNode entry in entries)
                 {
