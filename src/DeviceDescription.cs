@@ -195,8 +195,8 @@ namespace ET9300Utilities
                 case 4:
                     {
                         UInt16 id5 = Convert.ToUInt16((strVal >> 32) & 0x0000003F);
-                        UInt16 id6 = Convert.ToUInt16((strVal >> 38) & 0x0000FFFF);
-                        UInt16 id7 = Convert.ToUInt16((strVal >> 54) & 0x0000FFFF);
+                        UInt16 id6 = Convert.ToUInt16((strVal >> 38) & 0x000003FF);
+                        UInt16 id7 = Convert.ToUInt16((strVal >> 48) & 0x0000FFFF);
                         formattedStr.AppendFormat("{0}{1:d4}-{2}{3:d3}-{4:d4}", char.ConvertFromUtf32(id3 + ascii), id4, char.ConvertFromUtf32(id5 + ascii), id6, id7);
                         break;
                     }

@@ -101,7 +101,7 @@ namespace ET9300Utilities
             if (str.StartsWith("#x"))
             {
                 str = str.Replace("#x", "");
-                uint.TryParse(str, NumberStyles.HexNumber, null, out vendorID);
+                vendorID = uint.Parse(str, NumberStyles.HexNumber);
             }
             else
             {
@@ -594,7 +594,7 @@ namespace ET9300Utilities
             #endregion
 
             // Size empty space in eeprom image
-            if (eeprom.Count > byteSize - 2)
+            if (!IgnoreEepromSize && eeprom.Count > byteSize - 2)
             {
                 log.AppendToLogger(LogLevel.Error, string.Format("Create EEPROM content | Failed to create the eeprom content because eeprom size is insufficient. Required {0}Bytes ,Supported {1}Bytes", eeprom.Count, byteSize - 2));
 
@@ -602,8 +602,8 @@ namespace ET9300Utilities
             }
 
             // The rest of the image is filled with 0xFF, the erased-memory value, so the result is
-            // exactly byteSize long.
-            buffer = new byte[(byteSize - eeprom.Count)];
+            // exactly byteSize long, or longer, unpadded, when IgnoreEepromSize lets it outgrow it.
+            buffer = new byte[Math.Max(byteSize - eeprom.Count, 0)];
 
             for (int i = 0; i < buffer.Length; i++)
             {

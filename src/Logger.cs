@@ -103,7 +103,7 @@ namespace ET9300Utilities
         #region Methods
         public void Dispose()
         {
-            Instance.CloseLogFile();
+            CloseLogFile();
         }
 
         /// <summary>

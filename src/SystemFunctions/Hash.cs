@@ -39,7 +39,7 @@ namespace ET9300Utilities.SystemFunctions
         /// </summary>
         public static string CreateHashFromString(string Text)
         {
-            var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
+            using var md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
             var bytes = System.Text.Encoding.ASCII.GetBytes(Text);
 
             // The capacity is only a size hint; the output length depends on the digest, not on

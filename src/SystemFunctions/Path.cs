@@ -62,16 +62,16 @@ namespace ET9300Utilities.SystemFunctions
             if (!fileExists)
             {
                 // now check for environment variables in the format $(VAR)
-                foreach (Match m in Regex.Matches(ret, "\\$\\((?<Variable>.*)\\)"))
+                foreach (Match m in Regex.Matches(ret, "\\$\\((?<Variable>.*?)\\)"))
                 {
                     if (m.Success)
                     {
                         string variable = Environment.GetEnvironmentVariable(m.Groups["Variable"].Value);
                         if (!string.IsNullOrEmpty(variable))
                         {
-                            // Every match of the pattern in the path is replaced by this one
+                            // Every occurrence of this variable in the path is replaced by its
                             // value.
-                            ret = Regex.Replace(ret, "\\$\\((?<Variable>.*)\\)", variable);
+                            ret = ret.Replace(m.Value, variable);
                         }
                     }
                 }
@@ -90,8 +90,9 @@ namespace ET9300Utilities.SystemFunctions
                     string[] dirs;
 
                     // As a last resort the path is searched again from its root, letting each path
-                    // segment act as a directory search pattern.
-                    dirs = GetFilePath(System.IO.Path.GetPathRoot(ret), ret.Replace(System.IO.Path.GetPathRoot(ret), ""));
+                    // segment act as a directory search pattern; a path without a root is not
+                    // searched.
+                    dirs = string.IsNullOrEmpty(System.IO.Path.GetPathRoot(ret)) ? null : GetFilePath(System.IO.Path.GetPathRoot(ret), ret.Replace(System.IO.Path.GetPathRoot(ret), ""));
                     if (dirs != null && dirs.Length == 1)
                     {
                         // A single hit is taken as the file even if it lies elsewhere than the
@@ -100,15 +101,14 @@ namespace ET9300Utilities.SystemFunctions
                     }
                     else if (dirs != null && dirs.Length > 1)
                     {
-                        // With several hits, the first one under altDir wins and the file name is
-                        // appended to it.
+                        // With several hits, the first one under altDir wins.
                         if (!string.IsNullOrEmpty(altDir))
                         {
                             for (int i = 0; i < dirs.Length; i++)
                             {
                                 if (dirs[i].StartsWith(altDir))
                                 {
-                                    return dirs[i] + "\\" + System.IO.Path.GetFileName(ret);
+                                    return dirs[i];
                                 }
                             }
                         }
@@ -232,8 +232,8 @@ namespace ET9300Utilities.SystemFunctions
                 {
                     string a = dirs[j];
                     // Each matching subdirectory is searched with the current segment and its
-                    // following backslash removed from the remaining path.
-                    ret.AddRange(GetFilePath(a + "\\", SubPath.Replace(s + "\\", "")));
+                    // following backslash removed from the start of the remaining path.
+                    ret.AddRange(GetFilePath(a + "\\", SubPath.StartsWith(s + "\\") ? SubPath.Substring(s.Length + 1) : SubPath));
                 }
                 try
                 {

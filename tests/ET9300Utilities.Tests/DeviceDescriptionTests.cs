@@ -25,6 +25,7 @@ namespace ET9300Utilities.Tests
         [InlineData(0x04D20810u, 0u, "AB1234")]
         [InlineData(0x04D20800u, 0u, "B1234")]
         [InlineData(0x04D20811u, 5u, "AB1234-0005")]
+        [InlineData(0x04D20814u, 0x00598DC3u, "AB1234-C567-0089")]
         [InlineData(0x13D8DE27u, 0u, "BCD1234")]
         [InlineData(0xA0F76607u, 0u, "")]
         [InlineData(0x0000000Au, 1u, "")]

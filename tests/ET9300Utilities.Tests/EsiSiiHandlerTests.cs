@@ -144,11 +144,13 @@ namespace ET9300Utilities.Tests
         }
 
         [Fact]
-        public void GetEEPROMContent_ignoring_the_size_gives_null_when_the_image_outgrows_it()
+        public void GetEEPROMContent_ignoring_the_size_gives_all_data_when_the_image_outgrows_it()
         {
             DeviceDescription device = Esi.Device(FullDevice + string.Format(Eeprom, 128));
 
-            Assert.Null(EsiSiiHandler.GetEEPROMContent(device, true));
+            byte[] image = EsiSiiHandler.GetEEPROMContent(device, true);
+            // The DC category, 4 bytes of header and 24 of data, ends the unpadded image.
+            Assert.Equal(60, BitConverter.ToUInt16(image, image.Length - 28));
             Assert.Throws<Exception>(() => EsiSiiHandler.GetEEPROMContent(device));
         }
 

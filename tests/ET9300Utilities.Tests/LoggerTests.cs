@@ -86,6 +86,20 @@ namespace ET9300Utilities.Tests
         }
 
         [Fact]
+        public void Disposing_another_logger_closes_its_own_file_only()
+        {
+            OpenLog();
+            Logger other = new Logger();
+            other.File = Path.Combine(Esi.NewFolder(), "other.log");
+
+            other.Dispose();
+            log.AppendToLogger("still open");
+
+            Assert.Equal(string.Empty, other.File);
+            Assert.Equal(new[] { "(Info) still open" }, log.GetLogFileContent());
+        }
+
+        [Fact]
         public void Exceptions_are_logged_with_the_info_text_and_optionally_their_inner_ones()
         {
             OpenLog();

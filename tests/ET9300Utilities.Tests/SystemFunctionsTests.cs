@@ -75,6 +75,7 @@ namespace ET9300Utilities.Tests
                 Assert.Equal(file, SysPath.GetAbsoluteFilePath(root, "$(ET9300_TEST_DIR)", "f.txt", ""));
                 Assert.Equal(string.Empty, SysPath.GetAbsoluteFilePath(root, "$(ET9300_TEST_NONE)", "f.txt", ""));
                 Assert.Equal(string.Empty, SysPath.GetAbsoluteFilePath(root, "sub", "missing.txt", sub));
+                Assert.Equal(string.Empty, SysPath.GetAbsoluteFilePath(root, "", "missing.txt", ""));
             }
             finally
             {
