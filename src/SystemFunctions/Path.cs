@@ -92,7 +92,8 @@ namespace ET9300Utilities.SystemFunctions
                     // As a last resort the path is searched again from its root, letting each path
                     // segment act as a directory search pattern; a path without a root is not
                     // searched.
-                    dirs = string.IsNullOrEmpty(System.IO.Path.GetPathRoot(ret)) ? null : GetFilePath(System.IO.Path.GetPathRoot(ret), ret.Replace(System.IO.Path.GetPathRoot(ret), ""));
+                    string root = System.IO.Path.GetPathRoot(ret);
+                    dirs = string.IsNullOrEmpty(root) ? null : GetFilePath(root, ret.Replace(root, ""));
                     if (dirs != null && dirs.Length == 1)
                     {
                         // A single hit is taken as the file even if it lies elsewhere than the
