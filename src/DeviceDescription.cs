@@ -141,7 +141,6 @@ namespace ET9300Utilities
         /// <returns>The formatted string</returns>
         public static string GetPrivalixProductString(UInt32 ProductCode, UInt32 RevisionNumber)
         {
-            UInt16 type = 0;
             StringBuilder formattedStr = new StringBuilder();
 
             // The revision forms the upper 32 bits and the product code the lower 32 bits of one
@@ -273,7 +272,7 @@ namespace ET9300Utilities
                     }
                 case 9:
                     {
-                        UInt32 val = Convert.ToUInt32((strVal >> 04) & 0x0FFFFFFF);
+                        UInt32 val = Convert.ToUInt32((strVal >> 4) & 0x0FFFFFFF);
                         UInt16 otherrev = Convert.ToUInt16((strVal >> 32) & 0x0000FFFF);
                         UInt16 thirdrev = Convert.ToUInt16((strVal >> 48) & 0x0000FFFF);
                         UInt16 c;

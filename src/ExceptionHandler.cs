@@ -24,9 +24,7 @@ namespace ET9300Utilities
             // not say where it occurred.
             if (ex is NullReferenceException)
             {
-                NullReferenceException ex2 = (NullReferenceException)ex;
-
-                return string.Format("{0}({1})", ex2.Message, ex2.StackTrace);
+                return string.Format("{0}({1})", ex.Message, ex.StackTrace);
             }
             else
             {
