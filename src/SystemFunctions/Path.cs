@@ -227,22 +227,20 @@ namespace ET9300Utilities.SystemFunctions
             for (int i = 0; i < parts.Length; i++)
             {
                 string[] dirs;
-                string s = parts[i];
-                dirs = System.IO.Directory.GetDirectories(CurDir, s, System.IO.SearchOption.TopDirectoryOnly);
+                string segment = parts[i];
+                dirs = System.IO.Directory.GetDirectories(CurDir, segment, System.IO.SearchOption.TopDirectoryOnly);
                 for (int j = 0; j < dirs.Length; j++)
                 {
-                    string a = dirs[j];
                     // Each matching subdirectory is searched with the current segment and its
                     // following backslash removed from the start of the remaining path.
-                    ret.AddRange(GetFilePath(a + "\\", SubPath.StartsWith(s + "\\") ? SubPath.Substring(s.Length + 1) : SubPath));
+                    ret.AddRange(GetFilePath(dirs[j] + "\\", SubPath.StartsWith(segment + "\\") ? SubPath.Substring(segment.Length + 1) : SubPath));
                 }
                 try
                 {
-                    if (System.IO.File.Exists(CurDir + s))
+                    if (System.IO.File.Exists(CurDir + segment))
                     {
-                        ret.Add(CurDir + s);
-                        dirs = ret.ToArray();
-                        return dirs;
+                        ret.Add(CurDir + segment);
+                        return ret.ToArray();
                     }
                 }
                 catch { }
